@@ -160,24 +160,24 @@ namespace Dalnonix.Cms.Content
         {
             // Trailing slashes are trimmed so joining with "/" does not double them: "/jobs/" with
             // id "a b" becomes "/jobs/a%20b".
-            var sb = _path.TrimEnd('/');
+            var path = _path.TrimEnd('/');
             var idAsStr = _id?.ToString();
             // A null id, or one whose ToString is empty, adds no segment.
             if (idAsStr is { Length: > 0 })
             {
-                sb += "/" + UrlEncoder.Default.Encode(idAsStr);
+                path += "/" + UrlEncoder.Default.Encode(idAsStr);
             }
 
             foreach (var (segmentName, segmentValue) in _segments)
             {
                 // The segment name is stripped of slashes but not encoded, and its value is
                 // encoded and skipped when empty, so WithSegment("/runs/", 5) adds "/runs/5".
-                sb += $"/{segmentName.Trim('/')}";
+                path += $"/{segmentName.Trim('/')}";
 
                 var segmentValueAsStr = segmentValue?.ToString();
                 if (segmentValueAsStr is { Length: > 0 })
                 {
-                    sb += "/" + UrlEncoder.Default.Encode(segmentValueAsStr);
+                    path += "/" + UrlEncoder.Default.Encode(segmentValueAsStr);
                 }
             }
 
@@ -185,14 +185,14 @@ namespace Dalnonix.Cms.Content
             {
                 // The custom method is appended unencoded: path "/jobs", id "x" and method "Run"
                 // render as "/jobs/x:run" after lowercasing.
-                sb += ":" + _customMethod;
+                path += ":" + _customMethod;
             }
 
             // Lowercasing covers everything assembled so far, including the encoded id and segment
             // values, but not the query string appended afterwards.
-            sb = sb.ToLowerInvariant();
+            path = path.ToLowerInvariant();
             
-            return _queryString == null ? sb : Combine(sb, _queryString);
+            return _queryString == null ? path : Combine(path, _queryString);
         }
 
         private static string Combine(string path, IDictionary<string, string> queryString)
