@@ -232,7 +232,7 @@ namespace Dalnonix.Cms.Content
         {
             // Returns false and leaves queryValues null for non-enumerables. Otherwise each item
             // becomes its ToString, or an empty string when the item is null.
-            if (value is not System.Collections.IEnumerable enumerable) // intentionally not Enumberable<T> to avoid multi enumeration
+            if (value is not System.Collections.IEnumerable enumerable) // intentionally not IEnumerable<T> to avoid multi enumeration
             {
                 queryValues = null;
                 return false;
